@@ -44,9 +44,10 @@ namespace KNmGcxpsBD.Tests
             Assert.Equal(0, gObjBD.ProgramLogin(new object[] { "ADMIN", "kactus" }, out lObjUsuario, out lStError));
         }
 
-        private DataTable Registros(int pInCount, string pStCommandText, object pObjParams, out int pInRecsOut)
+        private DataTable Registros(string pStCommandText, object pObjParams)
         {
-            return Tabla(gObjBD.AS_GetRecords("EMPLEADOS", pInCount, out pInRecsOut, 0, pStCommandText, ref pObjParams, ref gObjOwnerData));
+            int lInFilas;
+            return Tabla(gObjBD.AS_GetRecords("EMPLEADOS", -1, out lInFilas, 0, pStCommandText, ref pObjParams, ref gObjOwnerData));
         }
 
         private static DataTable Tabla(object pObjPaquete)
@@ -96,7 +97,7 @@ namespace KNmGcxpsBD.Tests
             Assert.Equal(2, lInFilas);
             Assert.Equal("", lObjParams);
 
-            DataTable lObjTabla = Registros(-1, "SELECT NOMBRE FROM EMPLEADOS WHERE SALARIO > @p1 ORDER BY CODIGO", new object[] { 3000000 }, out lInFilas);
+            DataTable lObjTabla = Registros("SELECT NOMBRE FROM EMPLEADOS WHERE SALARIO > @p1 ORDER BY CODIGO", new object[] { 3000000 });
             Assert.Equal(new object[] { "Luis Diaz", "Sofia Vargas" }, lObjTabla.Rows.Cast<DataRow>().Select(f => f[0]));
 
             Assert.Equal(new[] { "CODIGO", "NOMBRE", "SALARIO" }, Tabla(gObjBD.AS_GetParams("EMPLEADOS", ref gObjOwnerData)).Columns.Cast<DataColumn>().Select(c => c.ColumnName));
@@ -111,13 +112,13 @@ namespace KNmGcxpsBD.Tests
             object lObjDelta = Empleados(new object[] { 5L, "Pedro Leon", 2000000.0 }, new object[] { 1L, "Ana Rojas", 2700000.0 });
             Assert.Equal(DBNull.Value, gObjBD.AS_ApplyUpdates("EMPLEADOS", lObjDelta, -1, out lInErrores, ref gObjOwnerData));
             Assert.Equal(0, lInErrores);
-            DataTable lObjTabla = Registros(-1, "SELECT NOMBRE, SALARIO FROM EMPLEADOS WHERE CODIGO IN (1, 5) ORDER BY CODIGO", DBNull.Value, out lInErrores);
+            DataTable lObjTabla = Registros("SELECT NOMBRE, SALARIO FROM EMPLEADOS WHERE CODIGO IN (1, 5) ORDER BY CODIGO", DBNull.Value);
             Assert.Equal(2700000.0, lObjTabla.Rows[0]["SALARIO"]);
             Assert.Equal("Pedro Leon", lObjTabla.Rows[1]["NOMBRE"]);
 
             object lObjParams = 2;
             gObjBD.AS_Execute("EMPLEADOS", "DELETE FROM EMPLEADOS WHERE CODIGO = @p1", ref lObjParams, ref gObjOwnerData);
-            Assert.Equal(0, Registros(-1, "SELECT * FROM EMPLEADOS WHERE CODIGO = 2", DBNull.Value, out lInErrores).Rows.Count);
+            Assert.Equal(0, Registros("SELECT * FROM EMPLEADOS WHERE CODIGO = 2", DBNull.Value).Rows.Count);
         }
 
         [Fact]
@@ -185,11 +186,10 @@ namespace KNmGcxpsBD.Tests
         [Fact]
         public void SesionPerdida_SeReabreYReingresa()
         {
-            int lInFilas;
             Ingresar();
             gObjHost.Close();
             gObjHost = KactusServer.Program.Abrir(gInPuerto, gStBase);
-            Assert.Equal(4, Registros(-1, "", DBNull.Value, out lInFilas).Rows.Count);
+            Assert.Equal(4, Registros("", DBNull.Value).Rows.Count);
 
             KNmGcxps lObjSinIngreso = new KNmGcxps();
             lObjSinIngreso.Set_Appserver("localhost", gInPuerto.ToString());
