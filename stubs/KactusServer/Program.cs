@@ -36,7 +36,7 @@ namespace KactusServer
             }
 
             KactusHost lObjHost = new KactusHost(pStBase);
-            lObjHost.AddServiceEndpoint(typeof(IKNmGcxpsWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + pInPuerto + "/IKNmGcxpsWCF");
+            lObjHost.AddServiceEndpoint(typeof(IKNmGcxpsWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + pInPuerto + "/IKNmGcxpsWCF");
             lObjHost.Open();
             return lObjHost;
         }
