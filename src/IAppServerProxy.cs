@@ -8,7 +8,7 @@ namespace KNmGcxpsBD
     [Guid("EAFF8FA1-04E9-40DC-8B28-948F4AEE5DBB")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string pStServidor, string pStPuerto);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

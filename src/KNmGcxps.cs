@@ -19,8 +19,8 @@ namespace KNmGcxpsBD
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_Servidor;
+        private string g_Puerto;
         private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
 
@@ -30,7 +30,7 @@ namespace KNmGcxpsBD
 
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_Servidor, g_Puerto);
 
             if (this.ProgramLogin(this.g_data_in, out this.g_data_out, out this.g_Txterror) == 1) //fijo
                 throw new COMException(g_Txterror);
@@ -532,15 +532,15 @@ namespace KNmGcxpsBD
         /// <summary>
         /// Este metodo se debe ejecutar despues de crear la instancia del BD, sin este proceso el BD no funciona!
         /// </summary>
-        /// <param name="valueA"></param>
-        /// <param name="valueB"></param>
-        public void Set_Appserver(string valueA, string valueB)
+        /// <param name="pStServidor"></param>
+        /// <param name="pStPuerto"></param>
+        public void Set_Appserver(string pStServidor, string pStPuerto)
         {
             //se guardan por si se vence el tiempo entonces reconectar automaticamente
-            g_valueA = valueA;
-            g_valueB = valueB;  
+            g_Servidor = pStServidor;
+            g_Puerto = pStPuerto;  
             
-            com = new ServiceWrapper<IKNmGcxpsWCF>(valueA, valueB).Channel;
+            com = new ServiceWrapper<IKNmGcxpsWCF>(pStServidor, pStPuerto).Channel;
         }
 
         #endregion
