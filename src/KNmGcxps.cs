@@ -41,12 +41,12 @@ namespace KNmGcxpsBD
         {
             try
             {
-                object x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                object lObjResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (x == null)
+                if (lObjResult == null)
                     return DBNull.Value;
                 else
-                    return x;
+                    return lObjResult;
             }
             catch (FaultException ex)
             {
@@ -55,20 +55,20 @@ namespace KNmGcxpsBD
             catch (CommunicationException ex)
             {
                 InicializaServer();
-                object x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (x == null)
+                object lObjResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (lObjResult == null)
                     return DBNull.Value;
                 else
-                    return x;
+                    return lObjResult;
             }
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                object x = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (x == null)
+                object lObjResult = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (lObjResult == null)
                     return DBNull.Value;
                 else
-                    return x;
+                    return lObjResult;
 
             }
             catch (Exception ex)
@@ -312,9 +312,9 @@ namespace KNmGcxpsBD
             try
             {
                 object[] lObjDataOUT;
-                int lInResult = com.Generic(lObjDataIN, out lObjDataOUT);
+                int lIntResult = com.Generic(lObjDataIN, out lObjDataOUT);
                 pDataOUT = lObjDataOUT;
-                return lInResult;
+                return lIntResult;
             }
             catch (FaultException ex)
             {
@@ -414,8 +414,7 @@ namespace KNmGcxpsBD
             try
             {
                 object[] lObjData = (object[])pDataIN;
-                int lIntResult = com.GenerarRMT(lObjData);
-                return lIntResult;
+                return com.GenerarRMT(lObjData);
             }
             catch (FaultException ex)
             {
@@ -505,9 +504,9 @@ namespace KNmGcxpsBD
             {
                 object[] lObjDataIN = (object[])pDataIn;
                 object[] lObjDataOUT;
-                int lInResult = com.GenericMethod(lObjDataIN, out lObjDataOUT, out pStError);
+                int lIntResult = com.GenericMethod(lObjDataIN, out lObjDataOUT, out pStError);
                 pDataOut = lObjDataOUT;
-                return lInResult;
+                return lIntResult;
             }
             catch (FaultException ex)
             {
